@@ -95,7 +95,7 @@ namespace NORSAREL {
 
             
             // there maybe cases, where we need to go to another next state unrelated to dialogues being skipped
-            if (dialogueQueue.Last.Value.NextStage != GameController.States.Empty)
+            if (dialogueQueue.Last.Value.NextStage != GameController.States.Null)
             {
                 GameController.Instance.SetNextState = dialogueQueue.Last.Value.NextStage;
             }

@@ -153,8 +153,8 @@ namespace NORSAREL
         {
             // Both questionnaires are parsed before Initialize reads the general XML, so each
             // profile gets its own category and question lists.
-            userQuestionnaire = Parser.InitializeQuestionnaire(isForUser: true);
-            subjectQuestionnaire = Parser.InitializeQuestionnaire(isForUser: false);
+            userQuestionnaire = Parser.InitializeQuestionnaire(isUser: true);
+            subjectQuestionnaire = Parser.InitializeQuestionnaire(isUser: false);
             Initialize();
         }
         private void Update()

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,6 +14,40 @@ namespace NORSAREL
         [SerializeField] private Transform contentsContainer;
         [SerializeField] private Button continueButton;
         [SerializeField] protected ProfileSelection selectedProfileButton;
+
+        /// <summary>
+        /// Lists the saved profiles of one kind. The active profile's row is selected, else the
+        /// first row.
+        /// </summary>
+        public virtual void Initialize(bool isUser)
+        {
+            ClearProfiles();
+            selectedProfileButton = null;
+
+            List<ProfileSaveData> profiles = isUser ? SavedDataManager.Instance.userProfiles : SavedDataManager.Instance.subjectProfiles;
+            ProfileSaveData activeProfile = isUser ? SavedDataManager.Instance.activeUserProfile : SavedDataManager.Instance.activeSubjectProfile;
+            ProfileSelection firstRow = null;
+            for (int i = 0; i < profiles.Count; i++)
+            {
+                ProfileSaveData profile = profiles[i];
+                bool isActive = profile.id == activeProfile.id;
+                ProfileSelection row = Instantiate(profileSelectionPrefab, contentsContainer);
+                row.Initialize(this, ref profile, isActive);
+                if (firstRow == null)
+                {
+                    firstRow = row;
+                }
+                if (isActive)
+                {
+                    selectedProfileButton = row;
+                }
+            }
+
+            if (selectedProfileButton == null && firstRow != null)
+            {
+                UpdateActiveUser(firstRow);
+            }
+        }
 
         public virtual void UpdateActiveUser(ProfileSelection profileButton)
         {
