@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 
 using UnityEngine;
+using UnityEngine.Advertisements;
 using TMPro;
 using UnityEngine.UI;
 
@@ -480,6 +481,7 @@ namespace NORSAREL
         }
         private void Run_CategoryPerformanceGraph()
         {
+            UI.Instance.reviewGraph.SetActive(true);
             UI.Instance.ToggleDialogueControlContainer(false);
             canShowInputPrompt = false;
             UI.Instance.ToggleTapToContinue(false);
@@ -723,6 +725,7 @@ namespace NORSAREL
 
         public void PlayAdvertisement()
         {
+            Advertisement.Show();
         }
         /// <summary>
         /// Returns 1 minus score/max, so a higher value means fewer points. For example, 3 of 4

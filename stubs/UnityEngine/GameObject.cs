@@ -53,6 +53,7 @@ namespace UnityEngine
             components.Add(component);
             if (component is MonoBehaviour behaviour)
             {
+                Player.FillSerializedFields(behaviour);
                 Player.behaviours.Add(behaviour);
                 if (activeInHierarchy)
                 {
