@@ -116,13 +116,15 @@ public static class Program
         // Questionnaire profile page
         ProfileSelection profileSelection = Add<ProfileSelection>("ProfileSelection", prefabs.transform);
         profileSelection.image = profileSelection.gameObject.AddComponent<Image>();
-        profileSelection.gameObject.AddComponent<Button>();
+        profileSelection.gameObject.AddComponent<Button>().onClick.AddListener(profileSelection.SelectProfile);
         foreach (string text in new[] { "idText", "nameText", "percentageText", "lastSavedDateText" })
         {
             Player.Set(profileSelection, text, AddText(text, profileSelection.transform));
         }
-        ui.questionnaireProfilePage = ProfilePage<ProfilePageManager>("ProfilePage", uiTransform, profileSelection, out _);
+        ui.questionnaireProfilePage = ProfilePage<ProfilePageManager>("ProfilePage", uiTransform, profileSelection, out Button profileContinue);
+        profileContinue.onClick.AddListener(ui.questionnaireProfilePage.ContinueWithSelectedProfile);
         AddButton("New profile", ui.questionnaireProfilePage.transform, ui.Run_CreateNewProfile);
+        AddButton("Delete", ui.questionnaireProfilePage.transform, ui.questionnaireProfilePage.DeleteSelectedProfile);
 
         // Records
         GameObject records = Add("Records", uiTransform, false);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +49,15 @@ namespace Game.Tests
         /// Plays both questionnaires up to the partner's profile feedback; the warning's two lines
         /// are tapped through where the ages call for it.
         /// </summary>
+        /// <summary>
+        /// Clicks the button shown on the first screen line that holds the text.
+        /// </summary>
+        protected static string Click(string text)
+        {
+            string line = Player.Screen().Split('\n').First(l => l.Contains(text));
+            return Do(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
+        }
+
         protected static string Play(string userAge, string partnerAge)
         {
             Do(UserUpToAge);

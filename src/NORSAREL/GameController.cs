@@ -28,8 +28,8 @@ namespace NORSAREL
         public static GameController Instance { get { return instance; } }
 
         /// <summary>
-        /// True while the adult's profile is being answered. It becomes false for the child and
-        /// stays false, because no code here sets it back to true.
+        /// True while the adult's profile is being answered. Run_InitializeSubject sets it false
+        /// for the child, and Run_InitializeUser sets it back to true.
         /// </summary>
         public bool activeProfileIsUser = true;
         public Questionnaire userQuestionnaire,
@@ -570,6 +570,7 @@ namespace NORSAREL
         /// </summary>
         private void Run_InitializeUser()
         {
+            activeProfileIsUser = true;
             // An empty name means there is no profile yet, so the name prompt is queued.
             if (SavedDataManager.Instance.currentProfile.name == string.Empty)
             {

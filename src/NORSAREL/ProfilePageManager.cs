@@ -60,6 +60,26 @@ namespace NORSAREL
             selectedProfileButton.image.color = Color.green;
         }
 
+        /// <summary>
+        /// Resumes the selected profile where it was saved.
+        /// </summary>
+        public void ContinueWithSelectedProfile()
+        {
+            SavedDataManager.Instance.currentProfile = selectedProfileButton.profile;
+            GameController.Instance.ToggleQuestionnaireProfileSelection(false);
+            GameController.Instance.RunState(GameController.States.QuestionnaireSetup);
+        }
+
+        /// <summary>
+        /// Asks whether to delete the selected profile; UI.Confirmed does the rest.
+        /// </summary>
+        public void DeleteSelectedProfile()
+        {
+            SavedDataManager.Instance.currentProfile = selectedProfileButton.profile;
+            GameController.Instance.ToggleQuestionnaireProfileSelection(false);
+            UI.Instance.ToggleConfirmation(true, "Delete the profile of <b>" + selectedProfileButton.profile.name + "</b>?", UI.ConfirmationState.DeleteProfile);
+        }
+
         public void ClearProfiles()
         {
             for (int c = 0; c < contentsContainer.childCount; c++)

@@ -38,5 +38,10 @@ namespace NORSAREL
             lastSavedDateText.text = "LAST SAVE: " + profile.lastSaveTime.ToString("dd/MMMM/yyyy HH:mm:ss");
         }
 
+        public void SelectProfile()
+        {
+            userProfilesPage.UpdateActiveUser(this);
+        }
+
     }
 }
