@@ -63,6 +63,7 @@ namespace Game.Tests
             finally
             {
                 Player.Unload();
+                Directory.Delete(Application.persistentDataPath, true);
             }
         }
     }
