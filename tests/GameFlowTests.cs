@@ -72,7 +72,7 @@ namespace Game.Tests
         {
             Do("Start", "Tap", "type Ann", "OK", "Yes");
             Assert.Contains("Pick the answer that fits you best.", Do("Tap"));
-            Assert.Contains("Let's start with a few questions about you.", Do("Tap"));
+            Assert.Contains("Let's start with a few questions about you.", Do("Skip"));
 
             Directory.Delete(saveFolder, true);
             Launch();

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using NORSAREL;
 using Xunit;
@@ -33,6 +34,20 @@ namespace Game.Tests
             Assert.DoesNotContain("Cat", screen);
             Assert.Contains("green  [2] 001  Ann", screen);
             Assert.False(File.Exists(Path.Combine(saveFolder, "SaveFiles", "User_Cat-2.xml")));
+
+            Assert.DoesNotContain("Continue", Do("Delete", "Yes"));
+            StringWriter log = new StringWriter();
+            TextWriter error = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Assert.DoesNotContain("Delete the profile", Do("Delete"));
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         [Fact]
@@ -54,7 +69,11 @@ namespace Game.Tests
             Assert.True(GameController.Instance.activeProfileIsUser);
             Assert.Contains("001  Ann  100 %", screen);
             Assert.DoesNotContain("Bob", screen);
-            Assert.Contains("What is your partner's name?", Do("Continue"));
+            Do("New profile", "Tap", "type Eve", "OK", "Yes", "Tap", "Tap", "Tap", "18 or older");
+            Do(UserAfterAge);
+            screen = Do("Tap");
+            Assert.Contains("green  [3] 001  Bob  100 %", screen);
+            Assert.DoesNotContain("000", screen);
         }
 
         [Fact]

@@ -95,7 +95,8 @@ namespace NORSAREL {
 
             
             // there maybe cases, where we need to go to another next state unrelated to dialogues being skipped
-            if (dialogueQueue.Last.Value.NextStage != GameController.States.Null)
+            // (on the last line nothing is queued, and the pending state stands)
+            if (dialogueQueue.Last != null && dialogueQueue.Last.Value.NextStage != GameController.States.Null)
             {
                 GameController.Instance.SetNextState = dialogueQueue.Last.Value.NextStage;
             }

@@ -30,6 +30,11 @@ namespace NORSAREL
             for (int i = 0; i < profiles.Count; i++)
             {
                 ProfileSaveData profile = profiles[i];
+                // An empty name and a zero id mark a profile cleared after it was archived.
+                if (profile.name == string.Empty && profile.id == 0)
+                {
+                    continue;
+                }
                 bool isActive = profile.id == activeProfile.id;
                 ProfileSelection row = Instantiate(profileSelectionPrefab, contentsContainer);
                 row.Initialize(this, ref profile, isActive);
@@ -75,6 +80,10 @@ namespace NORSAREL
         /// </summary>
         public void DeleteSelectedProfile()
         {
+            if (selectedProfileButton == null)
+            {
+                return;
+            }
             SavedDataManager.Instance.currentProfile = selectedProfileButton.profile;
             GameController.Instance.ToggleQuestionnaireProfileSelection(false);
             UI.Instance.ToggleConfirmation(true, "Delete the profile of <b>" + selectedProfileButton.profile.name + "</b>?", UI.ConfirmationState.DeleteProfile);
