@@ -95,11 +95,9 @@ namespace Game.Tests
         public void VolumeStepsItsSpriteAndTheListenersVolume()
         {
             Do("Start");
-            UnityEngine.UI.Image image = Field<UnityEngine.UI.Image>(AudioController.Instance, "volumeImage");
             foreach ((string sprite, float volume) in new[] { ("Volume0", 0f), ("Volume1", 1f / 3f), ("Volume2", 2f / 3f), ("Volume3", 1f) })
             {
-                Do("Volume");
-                Assert.Equal(sprite, image.sprite.name);
+                Assert.Contains("[1] Volume  " + sprite, Do("Volume"));
                 Assert.Equal(volume, AudioListener.volume, 5);
             }
         }
