@@ -46,10 +46,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Plays both questionnaires up to the partner's profile feedback; the warning's two lines
-        /// are tapped through where the ages call for it.
-        /// </summary>
-        /// <summary>
         /// Clicks the button shown on the first screen line that holds the text.
         /// </summary>
         protected static string Click(string text)
@@ -58,6 +54,10 @@ namespace Game.Tests
             return Do(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
         }
 
+        /// <summary>
+        /// Plays both questionnaires up to the partner's profile feedback; the warning's two lines
+        /// are tapped through where the ages call for it.
+        /// </summary>
         protected static string Play(string userAge, string partnerAge)
         {
             Do(UserUpToAge);
