@@ -53,18 +53,7 @@ namespace Game.Tests
         public void AMainMenuThatComesBackShowsAnAdvertisement()
         {
             Play("18 or older", "Under 18");
-            TextWriter error = Console.Error;
-            StringWriter log = new StringWriter();
-            Console.SetError(log);
-            try
-            {
-                Do("Tap", "Tap", "Tap", "Tap", "Tap", "Tap");
-            }
-            finally
-            {
-                Console.SetError(error);
-            }
-            Assert.Contains("Advertisement shown.", log.ToString());
+            Assert.Contains("Advertisement shown.", Logged("Tap", "Tap", "Tap", "Tap", "Tap", "Tap"));
         }
 
         [Fact]

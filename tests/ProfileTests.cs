@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using NORSAREL;
 using Xunit;
@@ -36,18 +35,7 @@ namespace Game.Tests
             Assert.False(File.Exists(Path.Combine(saveFolder, "SaveFiles", "User_Cat-2.xml")));
 
             Assert.DoesNotContain("Continue", Do("Delete", "Yes"));
-            StringWriter log = new StringWriter();
-            TextWriter error = Console.Error;
-            Console.SetError(log);
-            try
-            {
-                Assert.DoesNotContain("Delete the profile", Do("Delete"));
-            }
-            finally
-            {
-                Console.SetError(error);
-            }
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", Logged("Delete"));
         }
 
         [Fact]

@@ -46,6 +46,25 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Runs the commands as Do does, and returns what the game logged meanwhile.
+        /// </summary>
+        protected static string Logged(params string[] commands)
+        {
+            TextWriter error = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try
+            {
+                Do(commands);
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            return log.ToString();
+        }
+
+        /// <summary>
         /// Clicks the button shown on the first screen line that holds the text.
         /// </summary>
         protected static string Click(string text)
