@@ -11,6 +11,7 @@ namespace Game.Tests
         {
             Do(UserUpToAge);
             Do("18 or older");
+            File.WriteAllText(Path.Combine(saveFolder, "SaveFiles", "User_-0.xml"), "<ProfileSaveData />");
             Launch();
             Assert.Contains("ProfileSelection(Clone): green  [2] 001  Ann  17 %  LAST SAVE: ", Do("Start"));
             Assert.Contains("What is your name?", Do("New profile"));

@@ -194,7 +194,7 @@ namespace NORSAREL
                     if (data.name == string.Empty)
                     {
                         File.Delete(docPaths[i]);
-                        break;
+                        continue;
                     }
 
                     if (data.isUser)
