@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using NORSAREL;
 using Xunit;
 
@@ -62,6 +63,7 @@ namespace Game.Tests
             Do(UserAfterAge);
             screen = Do("Tap");
             Assert.Contains("green  [3] 001  Bob  100 %", screen);
+            Assert.Single(Regex.Matches(screen, "Bob"));
             Assert.DoesNotContain("000", screen);
         }
 

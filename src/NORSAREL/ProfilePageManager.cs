@@ -30,8 +30,9 @@ namespace NORSAREL
             for (int i = 0; i < profiles.Count; i++)
             {
                 ProfileSaveData profile = profiles[i];
-                // An empty name and a zero id mark a profile cleared after it was archived.
-                if (profile.name == string.Empty && profile.id == 0)
+                // A profile archived after its file was read is in the list twice, and is listed
+                // once.
+                if (profiles.FindIndex(p => p.id == profile.id) < i)
                 {
                     continue;
                 }

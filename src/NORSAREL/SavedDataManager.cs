@@ -216,6 +216,7 @@ namespace NORSAREL
 
         /// <summary>
         /// Does nothing when no profile of that kind is active, which is marked by an empty name.
+        /// The archived profile keeps its data, and a new cleared profile takes the active slot.
         /// </summary>
         public void ReturnActiveProfileToArchive(bool isUser)
         {
@@ -227,6 +228,7 @@ namespace NORSAREL
                 }
 
                 userProfiles.Add(activeUserProfile);
+                activeUserProfile = new ProfileSaveData();
                 ClearProfile(activeUserProfile);
             }
             else
@@ -237,6 +239,7 @@ namespace NORSAREL
                 }
 
                 subjectProfiles.Add(activeSubjectProfile);
+                activeSubjectProfile = new ProfileSaveData();
                 ClearProfile(activeSubjectProfile);
             }
         }
