@@ -78,6 +78,12 @@ namespace Game.Tests
             Do("Pause", "type Bob", "OK");
             Assert.Contains("Now I'd like to know about your partner.", Do("Yes"));
             Assert.Contains("Think about how your partner", Do("Tap"));
+
+            Directory.Delete(saveFolder, true);
+            Launch();
+            Do("Start", "Tap", "type Ann", "OK", "Yes");
+            Character.Instance.AutoPlayDialogue();
+            Assert.Contains("Volume: [1] Volume", Do("Skip"));
         }
 
         [Fact]

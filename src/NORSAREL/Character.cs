@@ -108,6 +108,12 @@ namespace NORSAREL {
                 SkipTyping();
             }
 
+            // The line being printed stops too, so it cannot move the state on a second time.
+            if (printMessageCoroutine != null)
+            {
+                StopCoroutine(printMessageCoroutine);
+            }
+
             // Clear the messages
             dialogueQueue.Clear();
 
