@@ -84,6 +84,13 @@ namespace Game.Tests
             Do("Start", "Tap", "type Ann", "OK", "Yes");
             Character.Instance.AutoPlayDialogue();
             Assert.Contains("Volume: [1] Volume", Do("Skip"));
+
+            Directory.Delete(saveFolder, true);
+            Launch();
+            Do("Start", "Tap", "type Ann", "OK", "Yes");
+            GameController.Instance.UserInput();
+            GameController.Instance.UserInput();
+            Assert.Contains("Volume: [1] Volume", Do("Play"));
         }
 
         [Fact]

@@ -131,10 +131,16 @@ namespace NORSAREL {
         public void ContinueTalking()
         {
             // Only one line is printed at a time; calls made while typing are ignored, and the
-            // queued lines are picked up later by PrintMessage.
+            // queued lines are picked up later by PrintMessage. A line still playing its voice or
+            // its closing pause is stopped before the next one starts.
             if (IsTyping)
             {   
                 return;
+            }
+
+            if (printMessageCoroutine != null)
+            {
+                StopCoroutine(printMessageCoroutine);
             }
 
             // Starts talking
