@@ -26,8 +26,10 @@ namespace NORSAREL
         public override void UpdateActiveUser(ProfileSelection profileButton)
         {
             base.UpdateActiveUser(profileButton);
-            // Unlike Initialize, this does not check profileQuestionsPage for null.
-            profileQuestionsPage.profile = profileButton.profile;
+            if (profileQuestionsPage)
+            {
+                profileQuestionsPage.profile = profileButton.profile;
+            }
         }
     }
 }
