@@ -23,8 +23,8 @@ namespace NORSAREL
 
         public void Initialize()
         {
-            // Blocks are appended on every call, so repeated visits enqueue the introduction
-            // again.
+            // The blocks are parsed again on each visit, in place of the last visit's.
+            introductionDialogue.Clear();
             Parser.ParseSpeechBlocks(ref introductionDialogue, Parser.GeneralXMLDocument.SelectSingleNode("Root/CategoriesPerformanceGraph"));
             Character.Instance.ResetSpeechBubbleColor();
             Character.Instance.EnqueueMessage(introductionDialogue);
