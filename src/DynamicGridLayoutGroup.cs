@@ -28,10 +28,10 @@ public class DynamicGridLayoutGroup : MonoBehaviour
         {
             // Cells split the rect evenly. With 5 items rowSize is 3, so a 300-high rect gives
             // 100, less ceil(10/3)=4 for spacing 10, which is 96.
-            int cellWidth = (int)(rectTransform.rect.width / (float)columnSize);
-            int cellHeigth = (int)(rectTransform.rect.height / (float)rowSize);
+            int cellWidth = (int)(rectTransform.rect.width / columnSize);
+            int cellHeigth = (int)(rectTransform.rect.height / rowSize);
 
-            int spacingYPerRows = (int)Math.Ceiling(gridLayoutGroup.spacing.y / (float)rowSize);
+            int spacingYPerRows = (int)Math.Ceiling(gridLayoutGroup.spacing.y / rowSize);
 
             cellHeigth -= spacingYPerRows;
 
@@ -42,7 +42,7 @@ public class DynamicGridLayoutGroup : MonoBehaviour
     private bool SetRowSize(int elementsCount)
     {
         // Rows are the item count halved and rounded up, so 5 items give 3 rows.
-        rowSize = (int)Math.Ceiling((float)elementsCount / 2.0f);
+        rowSize = (int)Math.Ceiling(elementsCount / 2.0f);
         return true;
     }
 }

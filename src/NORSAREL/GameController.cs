@@ -521,7 +521,7 @@ namespace NORSAREL
             {
                 int score = SavedDataManager.Instance.currentProfile.categoryScore[SavedDataManager.Instance.currentProfile.categoryScore.Length - 1];
                 int maxScore = SavedDataManager.Instance.currentProfile.categoryMaxScore[SavedDataManager.Instance.currentProfile.categoryMaxScore.Length - 1];
-                float consideration = (float)score / (float)maxScore;
+                float consideration = (float)score / maxScore;
 
                 if (1f - consideration <= .50f)
                 {
@@ -694,7 +694,7 @@ namespace NORSAREL
             int feedbackType = (int)ActiveQuestion().answers[answerID].feedback.type;
             SavedDataManager.Instance.currentProfile.numberOfQuestionsAnswered++;
             // Overall progress. For example, 3 questions answered of 12 gives 0.25.
-            float progress = (float)SavedDataManager.Instance.currentProfile.numberOfQuestionsAnswered / (float)activeQuestionnaire.totalNumberOfQuestions;
+            float progress = (float)SavedDataManager.Instance.currentProfile.numberOfQuestionsAnswered / activeQuestionnaire.totalNumberOfQuestions;
 
             SavedDataManager.Instance.SaveAnswer(answeredQuestion, chosenAnswer, feedbackDialogue, feedbackType, progress);
             #region Finish Questionnaire

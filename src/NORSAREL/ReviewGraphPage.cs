@@ -51,7 +51,7 @@ namespace NORSAREL
                 Image bar = barImages[i];
                 // A bar fills with the inverse of the score ratio. For example, score 3 of max 10
                 // fills to 0.7. A max of 0 gives a non-finite result.
-                float fillAmt = 1f - (float)SavedDataManager.Instance.activeSubjectProfile.categoryScore[i] / (float)SavedDataManager.Instance.activeSubjectProfile.categoryMaxScore[i];
+                float fillAmt = 1f - (float)SavedDataManager.Instance.activeSubjectProfile.categoryScore[i] / SavedDataManager.Instance.activeSubjectProfile.categoryMaxScore[i];
 
                 // if fill amt is empty apply a minimal fill so user can still see the name of the bar. 
                 if (fillAmt == 0f)
