@@ -62,8 +62,6 @@ public static class ExtensionMethods
     /// </summary>
     public static void Interactable(this Button button, bool enabled, bool canDisableGO = true, float fadeTime = 0.25f, float fadeReducation = 0f, GameObject toggleContainer = null)
     {
-        bool customBehaviour = true;
-
         Image buttonImage = button.GetComponent<Image>();
         Text text = button.GetComponentInChildren<Text>();
         TMP_Text TMPtext = button.GetComponentInChildren<TMP_Text>();
@@ -83,35 +81,32 @@ public static class ExtensionMethods
         {
             case true:
 
-                if (customBehaviour == true)
+                if (toggleContainer)
                 {
-                    if (toggleContainer)
-                    {
-                        toggleContainer.SetActive(true);
-                    }
-
-                    // fadeReducation lowers the end alpha, so 0.25 fades in to 0.75 and out to
-                    // 0.25.
-                    fadeValue = 1 - fadeReducation;
-                    // The image fades first, then the text after 0.1 s. With the default 0.25 s,
-                    // clicks are allowed after 0.65 s.
-                    sequence.Append(buttonImage.DOFade(fadeValue, fadeTime));
-                    sequence.AppendInterval(0.1f);
-
-                    if (text != null)
-                    {
-                        sequence.Append(text.DOFade(fadeValue, fadeTime));
-                    }
-                    else if (TMPtext != null)
-                    {
-                        sequence.Append(TMPtext.DOFade(fadeValue, fadeTime));
-                    }
-
-                    sequence.AppendInterval(0.05f).OnComplete(() =>
-                    {
-                        button.interactable = enabled;
-                    });
+                    toggleContainer.SetActive(true);
                 }
+
+                // fadeReducation lowers the end alpha, so 0.25 fades in to 0.75 and out to
+                // 0.25.
+                fadeValue = 1 - fadeReducation;
+                // The image fades first, then the text after 0.1 s. With the default 0.25 s,
+                // clicks are allowed after 0.65 s.
+                sequence.Append(buttonImage.DOFade(fadeValue, fadeTime));
+                sequence.AppendInterval(0.1f);
+
+                if (text != null)
+                {
+                    sequence.Append(text.DOFade(fadeValue, fadeTime));
+                }
+                else if (TMPtext != null)
+                {
+                    sequence.Append(TMPtext.DOFade(fadeValue, fadeTime));
+                }
+
+                sequence.AppendInterval(0.05f).OnComplete(() =>
+                {
+                    button.interactable = enabled;
+                });
                 break;
             case false:
 

@@ -34,11 +34,9 @@ namespace NORSAREL
         // Togles the transparency of the panel and answers
         public void ToggleActive(bool enable, string message)
         {
-            bool toggleIsEnabled = true;
-
             text.text = message;
 
-            if (enable == toggleIsEnabled && enable)
+            if (enable)
             {
                 // Starting from fully transparent makes the fade-in run from zero even if the
                 // answer was left partly visible.
