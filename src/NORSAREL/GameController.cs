@@ -663,7 +663,7 @@ namespace NORSAREL
             // that already includes this question.
             SavedDataManager.Instance.currentProfile.categoryMaxScore[SavedDataManager.Instance.currentProfile.activeCategory] += ActiveQuestion().maxScore;
 
-            int addToHighestRank = ActiveQuestion().answers[answerID].points;
+            int pointsAdded = ActiveQuestion().answers[answerID].points;
 
             // A category's fail flag stays set. After one auto-fail answer, every later answer in
             // that category sets its score to the full max.
@@ -674,13 +674,13 @@ namespace NORSAREL
             }
             else
             {
-                SavedDataManager.Instance.currentProfile.categoryScore[SavedDataManager.Instance.currentProfile.activeCategory] += addToHighestRank;
+                SavedDataManager.Instance.currentProfile.categoryScore[SavedDataManager.Instance.currentProfile.activeCategory] += pointsAdded;
             }
 
             UI.Instance.UpdateProgressBarImage();
             // The last value is 1 minus score/max for the active category, formatted as a
             // percentage.
-            Logger.ConsoleMessage(string.Format("pts+{0}:{1}/{2}:C{3}", addToHighestRank, SavedDataManager.Instance.currentProfile.categoryScore[SavedDataManager.Instance.currentProfile.activeCategory], SavedDataManager.Instance.currentProfile.categoryMaxScore[SavedDataManager.Instance.currentProfile.activeCategory], Instance.categoryScorePercentage().ToString("P2")));
+            Logger.ConsoleMessage(string.Format("pts+{0}:{1}/{2}:C{3}", pointsAdded, SavedDataManager.Instance.currentProfile.categoryScore[SavedDataManager.Instance.currentProfile.activeCategory], SavedDataManager.Instance.currentProfile.categoryMaxScore[SavedDataManager.Instance.currentProfile.activeCategory], Instance.categoryScorePercentage().ToString("P2")));
             SavedDataManager.Instance.Save(); // record total score
 
             string answeredQuestion = ActiveQuestion().questionDialogue.message;

@@ -43,22 +43,22 @@ namespace NORSAREL
         /// <returns> An Questionnaire object </returns>
         public static Questionnaire InitializeQuestionnaire(bool isUser)
         {
-            string gameObjectMessage = "Questionnaire";
+            string gameObjectName = "Questionnaire";
             string xmlPath;
             if (isUser)
             {
-                gameObjectMessage += "-User";
+                gameObjectName += "-User";
                 xmlPath = "XML/UserQuestionnaire";
             }
             else
             {
-                gameObjectMessage += "-Subject";
+                gameObjectName += "-Subject";
                 xmlPath = "XML/SubjectQuestionnaire";
             }
 
             // The questionnaire lives on a new scene GameObject, named by type so the user and
             // subject instances can be told apart in the hierarchy.
-            Questionnaire questionnaire = new GameObject(gameObjectMessage, typeof(Questionnaire)).GetComponent<Questionnaire>();
+            Questionnaire questionnaire = new GameObject(gameObjectName, typeof(Questionnaire)).GetComponent<Questionnaire>();
 
             TextAsset temp = Resources.Load<TextAsset>(xmlPath);
             XmlDocument xmlDocument = new XmlDocument();

@@ -121,9 +121,9 @@ namespace NORSAREL
             //Individual categories
             for (int i = 0; i < GameController.Instance.subjectQuestionnaire.categories.Count; i++)
             {
-                GameObject index = Instantiate(barPrefab, barsTransform);
-                index.GetComponentInChildren<TMP_Text>().text = GameController.Instance.subjectQuestionnaire.categories[i].categoryName;
-                Image bar = index.transform.GetChild(0).GetComponent<Image>();
+                GameObject barGO = Instantiate(barPrefab, barsTransform);
+                barGO.GetComponentInChildren<TMP_Text>().text = GameController.Instance.subjectQuestionnaire.categories[i].categoryName;
+                Image bar = barGO.transform.GetChild(0).GetComponent<Image>();
                 barImages.Add(bar);
             }
 
@@ -138,10 +138,10 @@ namespace NORSAREL
             equalsImage.color = Color.white;
 
             //Combined category
-            GameObject index2 = Instantiate(barPrefab, barsTransform);
-            index2.GetComponentInChildren<TMP_Text>().text = "Combined Average";
-            Image bar2 = index2.transform.GetChild(0).GetComponent<Image>();
-            barImages.Add(bar2);
+            GameObject combinedBarGO = Instantiate(barPrefab, barsTransform);
+            combinedBarGO.GetComponentInChildren<TMP_Text>().text = "Combined Average";
+            Image combinedBar = combinedBarGO.transform.GetChild(0).GetComponent<Image>();
+            barImages.Add(combinedBar);
 
             StartCoroutine(FillGraphsCoroutine());
         }

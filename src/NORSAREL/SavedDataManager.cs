@@ -378,12 +378,12 @@ namespace NORSAREL
         {
             string[] docs = Directory.GetFiles(directoraryPath, "*.xml", SearchOption.TopDirectoryOnly);
 
-            List<string> docsWithoutPath = new List<string>();
+            List<string> docPaths = new List<string>();
 
             for (int i = 0; i < docs.Length; i++)
-                docsWithoutPath.Add(docs[i]);
+                docPaths.Add(docs[i]);
 
-            return docsWithoutPath.ToArray();
+            return docPaths.ToArray();
         }
 
         /// <summary>
