@@ -56,18 +56,18 @@ namespace NORSAREL
         }
 
         /// <summary>
-        /// Rating 0 shows green, 1 cyan, 2 yellow, and any other value, including negatives, shows
-        /// red.
+        /// A Positive rating shows green, Neutral cyan, Concerned yellow, and any other value,
+        /// including Null, shows red.
         /// </summary>
         public Color GetColorByType(int type)
         {
             switch (type)
             {
-                case 0:
+                case (int)Feedback.Type.Positive:
                     return Color.green;
-                case 1:
+                case (int)Feedback.Type.Neutral:
                     return Color.cyan;
-                case 2:
+                case (int)Feedback.Type.Concerned:
                     return Color.yellow;
                 default:
                     return Color.red;
